@@ -416,7 +416,8 @@ namespace Dalsanix
                 XmlDocument x = new XmlDocument();
                 // No DTDs or external entities are fetched while parsing.
                 x.XmlResolver = null;
-                x.Load(WebRequest.Create("http://www.google.com/ig/api?weather=milwaukee").GetResponse().GetResponseStream());
+                using (WebResponse response = WebRequest.Create("http://www.google.com/ig/api?weather=milwaukee").GetResponse())
+                    x.Load(response.GetResponseStream());
                 foreach (XmlNode n in x.GetElementsByTagName("forecast_conditions"))
                 {
                     // The labels are reused across nodes, so an element missing from one forecast
@@ -434,13 +435,18 @@ namespace Dalsanix
                                 wc.labTemp.Text = "High " + e.GetAttribute("data") + " °F";
                                 break;
                             case "icon":
-                                wc.picConditions.Image = Image.FromStream(WebRequest.Create("http://google.com" + e.GetAttribute("data")).GetResponse().GetResponseStream());
+                                using (WebResponse response = WebRequest.Create("http://google.com" + e.GetAttribute("data")).GetResponse())
+                                    wc.picConditions.Image = Image.FromStream(response.GetResponseStream());
                                 break;
                         }
                     Bitmap bm = new Bitmap(wc.Width, wc.Height);
                     wc.BackColor = selraTo.BackColor;
                     // A new control sits at 0,0, so its bounds cover the whole bitmap.
                     wc.DrawToBitmap(bm, wc.Bounds);
+                    // Mono's DrawToBitmap paints the control alone, so the labels and the icon
+                    // are painted onto the same bitmap after it.
+                    foreach (Control c in wc.Controls)
+                        c.DrawToBitmap(bm, c.Bounds);
                     MeltatorView.ImageToTexture(texID++, (Image)bm);
                 }
             }
