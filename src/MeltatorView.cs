@@ -170,11 +170,10 @@ namespace Dalsanix
             Rectangle label = item.GetBounds(ItemBoundsPortion.Label);
             bool highlighted = item.Selected && (Focused || !HideSelection);
 
-            if (LargeImageList != null && item.ImageIndex >= 0 && item.ImageIndex < LargeImageList.Images.Count)
-            {
-                Size image = LargeImageList.ImageSize;
-                LargeImageList.Draw(e.Graphics, icon.X + (icon.Width - image.Width) / 2, icon.Y, item.ImageIndex);
-            }
+            // The image list and the label's alignment follow the View, as in a standard list.
+            ImageList images = View == View.LargeIcon || View == View.Tile ? LargeImageList : SmallImageList;
+            if (images != null && item.ImageIndex >= 0 && item.ImageIndex < images.Images.Count)
+                images.Draw(e.Graphics, icon.X + (icon.Width - images.ImageSize.Width) / 2, icon.Y, item.ImageIndex);
             if (highlighted)
                 using (Brush brush = new SolidBrush(Color.FromArgb(HighlightAlpha, HighlightColor)))
                     e.Graphics.FillRectangle(brush, label);
@@ -182,7 +181,7 @@ namespace Dalsanix
             using (StringFormat format = new StringFormat())
             using (Brush text = new SolidBrush(highlighted ? SystemColors.HighlightText : ForeColor))
             {
-                format.Alignment = StringAlignment.Center;
+                format.Alignment = View == View.LargeIcon ? StringAlignment.Center : StringAlignment.Near;
                 format.Trimming = StringTrimming.EllipsisCharacter;
                 e.Graphics.DrawString(item.Text, Font, text, label, format);
             }
