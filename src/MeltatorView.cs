@@ -154,12 +154,18 @@ namespace Dalsanix
             BitmapData data = image.LockBits(new Rectangle(Point.Empty, size), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
             Gl.glReadPixels(0, 0, size.Width, size.Height, Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, data.Scan0);
             image.UnlockBits(data);
+            // The swap lands on the covered window, but it is also when Mesa takes up a new size.
+            Glx.glXSwapBuffers(display, Handle);
             // OpenGL's rows run bottom-up.
             image.RotateFlip(RotateFlipType.RotateNoneFlipY);
             Image old = BackgroundImage;
             BackgroundImage = image;
             if (old != null)
                 old.Dispose();
+            // Restarted, so the next frame waits a whole interval after this one and a frame
+            // that takes longer than the interval cannot keep the message loop from input.
+            frameTimer.Stop();
+            frameTimer.Start();
         }
 
         protected override void OnDrawItem(DrawListViewItemEventArgs e)

@@ -222,6 +222,8 @@ namespace Dalsanix.Tests
                 form.Size = new Size(old.Width + 300, old.Height + 50);
                 Frames(2);
                 Assert.AreEqual(selraTo.ClientSize, selraTo.BackgroundImage.Size);
+                // The view's top left corner is clear of the teapot, and inside the resized buffer.
+                Assert.AreEqual(selraTo.BackColor.ToArgb(), CurrentFrame().GetPixel(0, 0).ToArgb());
                 int[] viewport = new int[4];
                 Gl.glGetIntegerv(Gl.GL_VIEWPORT, viewport);
                 Assert.AreEqual(selraTo.ClientSize, new Size(viewport[2], viewport[3]));
@@ -270,6 +272,7 @@ namespace Dalsanix.Tests
         {
             long target = selraTo.Frame + n;
             Pump(() => selraTo.Frame >= target, 10000);
+            Assert.GreaterOrEqual(selraTo.Frame, target, "no frame drawn");
         }
 
         private Bitmap CurrentFrame()
