@@ -104,8 +104,7 @@ namespace Dalsanix
                 context = Glx.glXCreateContext(display, visual, IntPtr.Zero, true);
             }
             // A recreated window keeps the context, and with it the display lists and textures.
-            Glx.glXMakeCurrent(display, Handle, context);
-            Gl.glViewport(0, 0, ClientSize.Width, ClientSize.Height);
+            MakeCurrent();
             if (first)
             {
                 if (AfterInitRC != null)
@@ -124,10 +123,7 @@ namespace Dalsanix
         {
             // Current before the Resize handlers run, so what they compile lands in this context.
             if (IsHandleCreated && context != IntPtr.Zero)
-            {
-                Glx.glXMakeCurrent(display, Handle, context);
-                Gl.glViewport(0, 0, ClientSize.Width, ClientSize.Height);
-            }
+                MakeCurrent();
             base.OnResize(e);
         }
 
@@ -138,12 +134,19 @@ namespace Dalsanix
             base.Dispose(disposing);
         }
 
+        /// <summary>Makes this view's context current, its viewport the whole view.</summary>
+        private void MakeCurrent()
+        {
+            Glx.glXMakeCurrent(display, Handle, context);
+            Gl.glViewport(0, 0, ClientSize.Width, ClientSize.Height);
+        }
+
         private void frameTimer_Tick(object sender, EventArgs e)
         {
             Size size = ClientSize;
             if (!IsHandleCreated || size.Width <= 0 || size.Height <= 0)
                 return;
-            Glx.glXMakeCurrent(display, Handle, context);
+            MakeCurrent();
             Gl.glClearColor(BackColor.R / 255f, BackColor.G / 255f, BackColor.B / 255f, 1f);
             Gl.glClear(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT);
             if (RenderBackground != null)
