@@ -404,6 +404,7 @@ namespace Dalsanix
                 Image pencil = Image.FromFile("../../textures/pencil.png");
                 MeltatorView.ImageToTexture(texPencil, (Image)pencil);
                 armTextSize = pencil.Size;
+                pencil.Dispose();
             }
             catch (Exception) { }
 
@@ -435,8 +436,11 @@ namespace Dalsanix
                                 wc.labTemp.Text = "High " + e.GetAttribute("data") + " °F";
                                 break;
                             case "icon":
+                                Image icon = wc.picConditions.Image;
                                 using (WebResponse response = WebRequest.Create("http://google.com" + e.GetAttribute("data")).GetResponse())
                                     wc.picConditions.Image = Image.FromStream(response.GetResponseStream());
+                                if (icon != null)
+                                    icon.Dispose();
                                 break;
                         }
                     Bitmap bm = new Bitmap(wc.Width, wc.Height);
@@ -448,11 +452,15 @@ namespace Dalsanix
                     foreach (Control c in wc.Controls)
                         c.DrawToBitmap(bm, c.Bounds);
                     MeltatorView.ImageToTexture(texID++, (Image)bm);
+                    bm.Dispose();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                Debugger.Break();
+                // The program goes on without the panels that were not loaded.
+                Console.Error.WriteLine("Weather forecast not loaded: " + ex.Message);
+                if (Debugger.IsAttached)
+                    Debugger.Break();
             }
 
             // This list is built even when the fetch fails. A 30×10 quad for a 253×83 control

@@ -32,6 +32,7 @@ namespace Dalsanix.Tests
         private SLVBForm form;
         private MeltatorView selraTo;
         private string startTitle;
+        private string startErrors;
 
         [TestFixtureSetUp]
         public void StartProgram()
@@ -52,7 +53,12 @@ namespace Dalsanix.Tests
             form = new SLVBForm();
             startTitle = form.Text;
             selraTo = Field<MeltatorView>(form, "selraTo");
+            TextWriter stderr = Console.Error;
+            StringWriter errors = new StringWriter();
+            Console.SetError(errors);
             form.Show();
+            Console.SetError(stderr);
+            startErrors = errors.ToString();
             Pump(() => selraTo.Frame > 2, 20000);
         }
 
@@ -242,6 +248,7 @@ namespace Dalsanix.Tests
         public void FailedFetchIsCaughtAndTheProgramGoesOn()
         {
             // The fixture's last day names an icon that the stand-in does not have.
+            StringAssert.Contains("(404)", startErrors);
             Frames(1);
             int width;
             Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, 0x200001 + Icons.Length);
