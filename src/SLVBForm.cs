@@ -21,7 +21,7 @@ namespace Dalsanix
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ListView standardLV;
         private System.Windows.Forms.SplitContainer splitContainer2;
-        private MeltatorView selraTo;
+        private MeltatorView dalsanixLVB;
         private Timer fps;
         private PropertyGrid propertyGrid;
         private SplitContainer splitContainer1;
@@ -63,7 +63,7 @@ namespace Dalsanix
             this.comboBG = new System.Windows.Forms.ComboBox();
             this.comboPropertySelector = new System.Windows.Forms.ComboBox();
             this.propertyGrid = new System.Windows.Forms.PropertyGrid();
-            this.selraTo = new MeltatorView();
+            this.dalsanixLVB = new MeltatorView();
             this.splitContainer2.Panel1.SuspendLayout();
             this.splitContainer2.Panel2.SuspendLayout();
             this.splitContainer2.SuspendLayout();
@@ -116,7 +116,7 @@ namespace Dalsanix
             this.splitContainer2.Location = new System.Drawing.Point(0, 0);
             this.splitContainer2.Name = "splitContainer2";
             this.splitContainer2.Panel1.Controls.Add(this.standardLV);
-            this.splitContainer2.Panel2.Controls.Add(this.selraTo);
+            this.splitContainer2.Panel2.Controls.Add(this.dalsanixLVB);
             this.splitContainer2.Size = new System.Drawing.Size(456, 321);
             this.splitContainer2.SplitterDistance = 224;
             this.splitContainer2.TabIndex = 2;
@@ -177,45 +177,45 @@ namespace Dalsanix
             | System.Windows.Forms.AnchorStyles.Right)));
             this.propertyGrid.Location = new System.Drawing.Point(3, 30);
             this.propertyGrid.Name = "propertyGrid";
-            this.propertyGrid.SelectedObject = this.selraTo;
+            this.propertyGrid.SelectedObject = this.dalsanixLVB;
             this.propertyGrid.Size = new System.Drawing.Size(169, 252);
             this.propertyGrid.TabIndex = 3;
             // 
-            // selraTo
+            // dalsanixLVB
             // 
-            this.selraTo.BackColor = System.Drawing.SystemColors.HotTrack;
-            this.selraTo.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.dalsanixLVB.BackColor = System.Drawing.SystemColors.HotTrack;
+            this.dalsanixLVB.Dock = System.Windows.Forms.DockStyle.Fill;
             listViewGroup3.Header = "Good";
             listViewGroup3.Name = "groupGood";
             listViewGroup4.Header = "Bad";
             listViewGroup4.Name = "groupBad";
-            this.selraTo.Groups.AddRange(new System.Windows.Forms.ListViewGroup[] {
+            this.dalsanixLVB.Groups.AddRange(new System.Windows.Forms.ListViewGroup[] {
             listViewGroup3,
             listViewGroup4});
-            this.selraTo.HideSelection = false;
-            this.selraTo.HighlightAlpha = ((byte)(255));
-            this.selraTo.HighlightColor = System.Drawing.SystemColors.Highlight;
+            this.dalsanixLVB.HideSelection = false;
+            this.dalsanixLVB.HighlightAlpha = ((byte)(255));
+            this.dalsanixLVB.HighlightColor = System.Drawing.SystemColors.Highlight;
             listViewItem6.ToolTipText = "Tooltip";
-            this.selraTo.Items.AddRange(new System.Windows.Forms.ListViewItem[] {
+            this.dalsanixLVB.Items.AddRange(new System.Windows.Forms.ListViewItem[] {
             listViewItem6,
             listViewItem7,
             listViewItem8,
             listViewItem9,
             listViewItem10});
-            this.selraTo.LabelEdit = true;
-            this.selraTo.LargeImageList = this.large;
-            this.selraTo.Location = new System.Drawing.Point(0, 0);
-            this.selraTo.MaxFrameRate = 50;
-            this.selraTo.Name = "selraTo";
-            this.selraTo.OwnerDraw = true;
-            this.selraTo.ShowGroups = false;
-            this.selraTo.Size = new System.Drawing.Size(228, 321);
-            this.selraTo.TabIndex = 1;
-            this.selraTo.UseCompatibleStateImageBehavior = false;
-            this.selraTo.Resize += new System.EventHandler(this.dalsanixLVB_Resize);
-            this.selraTo.Enter += new System.EventHandler(this.activate_LVChange);
-            this.selraTo.AfterInitRC += new MeltatorView.PostInit(this.selraTo_AfterInitRC);
-            this.selraTo.RenderBackground += new MeltatorView.DrawBackground(this.Teapot_Background);
+            this.dalsanixLVB.LabelEdit = true;
+            this.dalsanixLVB.LargeImageList = this.large;
+            this.dalsanixLVB.Location = new System.Drawing.Point(0, 0);
+            this.dalsanixLVB.MaxFrameRate = 50;
+            this.dalsanixLVB.Name = "dalsanixLVB";
+            this.dalsanixLVB.OwnerDraw = true;
+            this.dalsanixLVB.ShowGroups = false;
+            this.dalsanixLVB.Size = new System.Drawing.Size(228, 321);
+            this.dalsanixLVB.TabIndex = 1;
+            this.dalsanixLVB.UseCompatibleStateImageBehavior = false;
+            this.dalsanixLVB.Resize += new System.EventHandler(this.dalsanixLVB_Resize);
+            this.dalsanixLVB.Enter += new System.EventHandler(this.activate_LVChange);
+            this.dalsanixLVB.AfterInitRC += new MeltatorView.PostInit(this.dalsanixLVB_AfterInitRC);
+            this.dalsanixLVB.RenderBackground += new MeltatorView.DrawBackground(this.Teapot_Background);
             // 
             // SLVBForm
             // 
@@ -325,7 +325,7 @@ namespace Dalsanix
             // List 100 reset the modelview, so these shifts start from the origin each frame. At
             // weatherScroll 160 the first panel sits at x 0 and the others follow 40 units apart.
             Gl.glTranslatef(40f - ((++weatherScroll) / 4f), -10f, -30f);
-            // Ids 0x200001–0x200004 must match the ids that texID assigns in selraTo_AfterInitRC.
+            // Ids 0x200001–0x200004 must match the ids that texID assigns in dalsanixLVB_AfterInitRC.
             Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, (Int32)0x200001);
             Gl.glCallList(103);
             Gl.glTranslatef(40f, 0f, 0f);
@@ -345,7 +345,7 @@ namespace Dalsanix
 
         #endregion
 
-        private void selraTo_AfterInitRC()
+        private void dalsanixLVB_AfterInitRC()
         {
             // Never shown; it is drawn off screen into one bitmap per forecast. Its pixel size
             // also sets the texture coordinates of list 103.
@@ -444,7 +444,7 @@ namespace Dalsanix
                                 break;
                         }
                     Bitmap bm = new Bitmap(wc.Width, wc.Height);
-                    wc.BackColor = selraTo.BackColor;
+                    wc.BackColor = dalsanixLVB.BackColor;
                     // A new control sits at 0,0, so its bounds cover the whole bitmap.
                     wc.DrawToBitmap(bm, wc.Bounds);
                     // Mono's DrawToBitmap paints the control alone, so the labels and the icon
@@ -480,20 +480,20 @@ namespace Dalsanix
         {
             // Removing a handler that isn't attached does nothing, so at most one stays attached
             // after the switch. An index outside 0–2 leaves none.
-            selraTo.RenderBackground -= new MeltatorView.DrawBackground(Teapot_Background);
-            selraTo.RenderBackground -= new MeltatorView.DrawBackground(Clock_Background);
-            selraTo.RenderBackground -= new MeltatorView.DrawBackground(Weather_Background);
+            dalsanixLVB.RenderBackground -= new MeltatorView.DrawBackground(Teapot_Background);
+            dalsanixLVB.RenderBackground -= new MeltatorView.DrawBackground(Clock_Background);
+            dalsanixLVB.RenderBackground -= new MeltatorView.DrawBackground(Weather_Background);
 
             switch (comboBG.SelectedIndex)
             {
                 case 0:
-                    selraTo.RenderBackground += new MeltatorView.DrawBackground(Teapot_Background);
+                    dalsanixLVB.RenderBackground += new MeltatorView.DrawBackground(Teapot_Background);
                     break;
                 case 1:
-                    selraTo.RenderBackground += new MeltatorView.DrawBackground(Clock_Background);
+                    dalsanixLVB.RenderBackground += new MeltatorView.DrawBackground(Clock_Background);
                     break;
                 case 2:
-                    selraTo.RenderBackground += new MeltatorView.DrawBackground(Weather_Background);
+                    dalsanixLVB.RenderBackground += new MeltatorView.DrawBackground(Weather_Background);
                     break;
             }
         }
@@ -518,8 +518,8 @@ namespace Dalsanix
         {
             // Counts frames since the last tick, so with a 1000 ms interval this is frames per
             // second.
-            this.Text = String.Format("FPS: {0}", selraTo.Frame - frames);
-            frames = selraTo.Frame;
+            this.Text = String.Format("FPS: {0}", dalsanixLVB.Frame - frames);
+            frames = dalsanixLVB.Frame;
         }
 
         private void dalsanixLVB_Resize(object sender, EventArgs e)
@@ -534,7 +534,7 @@ namespace Dalsanix
             // call your "background animation" lists after this.
             Gl.glNewList(100, Gl.GL_COMPILE);
             // For example, 228×321 gives about 0.71.
-            double ratio = (double)selraTo.Width / (double)selraTo.Height;
+            double ratio = (double)dalsanixLVB.Width / (double)dalsanixLVB.Height;
             Gl.glMatrixMode(Gl.GL_PROJECTION);
             Gl.glLoadIdentity();
             Glu.gluPerspective(60, ratio, 1, 400);
@@ -545,15 +545,15 @@ namespace Dalsanix
 
         private void combo_LVChange(object sender, EventArgs e)
         {
-            // Index 0 selects the standard list; any other value, including −1, selects selraTo.
-            propertyGrid.SelectedObject = comboPropertySelector.SelectedIndex == 0 ? (Object)standardLV : (Object)selraTo;
+            // Index 0 selects the standard list; any other value, including −1, selects dalsanixLVB.
+            propertyGrid.SelectedObject = comboPropertySelector.SelectedIndex == 0 ? (Object)standardLV : (Object)dalsanixLVB;
         }
 
         private void activate_LVChange(object sender, EventArgs e)
         {
             // Setting SelectedIndex raises SelectedIndexChanged, so combo_LVChange then points the
             // grid at the focused list.
-            comboPropertySelector.SelectedIndex = sender == selraTo ? 1 : 0;
+            comboPropertySelector.SelectedIndex = sender == dalsanixLVB ? 1 : 0;
         }
 
     }

@@ -30,7 +30,7 @@ namespace Dalsanix.Tests
         private Process weather;
         private string forecast;
         private SLVBForm form;
-        private MeltatorView selraTo;
+        private MeltatorView dalsanixLVB;
         private string startTitle;
         private string startErrors;
 
@@ -52,14 +52,14 @@ namespace Dalsanix.Tests
             Application.SetCompatibleTextRenderingDefault(false);
             form = new SLVBForm();
             startTitle = form.Text;
-            selraTo = Field<MeltatorView>(form, "selraTo");
+            dalsanixLVB = Field<MeltatorView>(form, "dalsanixLVB");
             TextWriter stderr = Console.Error;
             StringWriter errors = new StringWriter();
             Console.SetError(errors);
             form.Show();
             Console.SetError(stderr);
             startErrors = errors.ToString();
-            Pump(() => selraTo.Frame > 2, 20000);
+            Pump(() => dalsanixLVB.Frame > 2, 20000);
         }
 
         [TestFixtureTearDown]
@@ -77,7 +77,7 @@ namespace Dalsanix.Tests
             Assert.AreEqual("Dalsanix ListView Basic Demo", startTitle);
             ImageList large = Field<ImageList>(form, "large");
             CollectionAssert.AreEqual(new[] { "Crystal_Clear_action_run.png", "Crystal_Clear_app_kpackage.png", "Crystal_Clear_app_package_network.png", "Crystal_Clear_mimetype_dvi.png", "gimp.png" }, large.Images.Keys);
-            foreach (ListView list in new ListView[] { Field<ListView>(form, "standardLV"), selraTo })
+            foreach (ListView list in new ListView[] { Field<ListView>(form, "standardLV"), dalsanixLVB })
             {
                 Assert.IsTrue(list.Visible);
                 Assert.AreSame(large, list.LargeImageList);
@@ -97,29 +97,29 @@ namespace Dalsanix.Tests
             Bitmap first = CurrentFrame();
             Frames(3);
             Bitmap later = CurrentFrame();
-            Assert.AreEqual(selraTo.ClientSize, later.Size);
-            Assert.Greater(Differing(later, selraTo.BackColor), 0, "nothing drawn over the clear");
+            Assert.AreEqual(dalsanixLVB.ClientSize, later.Size);
+            Assert.Greater(Differing(later, dalsanixLVB.BackColor), 0, "nothing drawn over the clear");
             Assert.Greater(Differing(later, first), 0, "the teapot does not turn");
         }
 
         [Test]
         public void SelectedItemIsHighlightedAtTheHighlightAlpha()
         {
-            ListViewItem item = selraTo.Items[1];
+            ListViewItem item = dalsanixLVB.Items[1];
             try
             {
                 item.Selected = true;
                 Frames(2);
                 Rectangle label = item.GetBounds(ItemBoundsPortion.Label);
                 Point corner = new Point(label.X + 1, label.Y + 1);
-                Assert.AreEqual(selraTo.HighlightColor.ToArgb(), ScreenPixel(selraTo, corner));
-                selraTo.HighlightAlpha = 0;
+                Assert.AreEqual(dalsanixLVB.HighlightColor.ToArgb(), ScreenPixel(dalsanixLVB, corner));
+                dalsanixLVB.HighlightAlpha = 0;
                 Frames(2);
-                Assert.AreNotEqual(selraTo.HighlightColor.ToArgb(), ScreenPixel(selraTo, corner));
+                Assert.AreNotEqual(dalsanixLVB.HighlightColor.ToArgb(), ScreenPixel(dalsanixLVB, corner));
             }
             finally
             {
-                selraTo.HighlightAlpha = 255;
+                dalsanixLVB.HighlightAlpha = 255;
                 item.Selected = false;
             }
         }
@@ -128,7 +128,7 @@ namespace Dalsanix.Tests
         public void TitleShowsFramesPerSecondUpToMaxFrameRate()
         {
             int fps = NextFps();
-            Assert.That(fps > 0 && fps <= selraTo.MaxFrameRate, "FPS: " + fps);
+            Assert.That(fps > 0 && fps <= dalsanixLVB.MaxFrameRate, "FPS: " + fps);
         }
 
         [Test]
@@ -141,9 +141,9 @@ namespace Dalsanix.Tests
                 standardLV.Focus();
                 Frames(1);
                 Assert.AreSame(standardLV, grid.SelectedObject);
-                selraTo.Focus();
+                dalsanixLVB.Focus();
                 Frames(1);
-                Assert.AreSame(selraTo, grid.SelectedObject);
+                Assert.AreSame(dalsanixLVB, grid.SelectedObject);
 
                 Assert.Greater(NextFps(), 10);
                 TypeDescriptor.GetProperties(grid.SelectedObject)["MaxFrameRate"].SetValue(grid.SelectedObject, 10);
@@ -153,7 +153,7 @@ namespace Dalsanix.Tests
             }
             finally
             {
-                selraTo.MaxFrameRate = 50;
+                dalsanixLVB.MaxFrameRate = 50;
             }
         }
 
@@ -181,9 +181,9 @@ namespace Dalsanix.Tests
                 Assert.AreEqual(0, Differing(later, first));
                 // The sphere's centre lies below the middle of the view.
                 Rectangle half = new Rectangle(0, 0, later.Width, later.Height / 2);
-                int top = Differing(later.Clone(half, later.PixelFormat), selraTo.BackColor);
+                int top = Differing(later.Clone(half, later.PixelFormat), dalsanixLVB.BackColor);
                 half.Y = half.Height;
-                Assert.Greater(Differing(later.Clone(half, later.PixelFormat), selraTo.BackColor), top + half.Width * half.Height / 4, "no sphere, or upside down");
+                Assert.Greater(Differing(later.Clone(half, later.PixelFormat), dalsanixLVB.BackColor), top + half.Width * half.Height / 4, "no sphere, or upside down");
             }
             finally
             {
@@ -205,13 +205,13 @@ namespace Dalsanix.Tests
                 Assert.AreEqual(panel.Size, texture.Size);
                 using (Bitmap expected = new Bitmap(Path.Combine(Root, "stubs/icons/" + Icons[day] + ".png")))
                     Assert.AreEqual(expected.GetPixel(0, 0).ToArgb(), texture.GetPixel(icon.X + 5, icon.Y + 5).ToArgb(), "icon of day " + day);
-                Assert.Greater(Differing(texture.Clone(high, texture.PixelFormat), selraTo.BackColor), 0, "no temperature on day " + day);
+                Assert.Greater(Differing(texture.Clone(high, texture.PixelFormat), dalsanixLVB.BackColor), 0, "no temperature on day " + day);
             }
             try
             {
                 comboBG.SelectedIndex = 2;
-                Pump(() => Differing(CurrentFrame(), selraTo.BackColor) > 0, 20000);
-                Assert.Greater(Differing(CurrentFrame(), selraTo.BackColor), 0, "no panel scrolls by");
+                Pump(() => Differing(CurrentFrame(), dalsanixLVB.BackColor) > 0, 20000);
+                Assert.Greater(Differing(CurrentFrame(), dalsanixLVB.BackColor), 0, "no panel scrolls by");
             }
             finally
             {
@@ -227,16 +227,16 @@ namespace Dalsanix.Tests
             {
                 form.Size = new Size(old.Width + 300, old.Height + 50);
                 Frames(2);
-                Assert.AreEqual(selraTo.ClientSize, selraTo.BackgroundImage.Size);
+                Assert.AreEqual(dalsanixLVB.ClientSize, dalsanixLVB.BackgroundImage.Size);
                 // The view's top left corner is clear of the teapot, and inside the resized buffer.
-                Assert.AreEqual(selraTo.BackColor.ToArgb(), CurrentFrame().GetPixel(0, 0).ToArgb());
+                Assert.AreEqual(dalsanixLVB.BackColor.ToArgb(), CurrentFrame().GetPixel(0, 0).ToArgb());
                 int[] viewport = new int[4];
                 Gl.glGetIntegerv(Gl.GL_VIEWPORT, viewport);
-                Assert.AreEqual(selraTo.ClientSize, new Size(viewport[2], viewport[3]));
+                Assert.AreEqual(dalsanixLVB.ClientSize, new Size(viewport[2], viewport[3]));
                 double[] projection = new double[16];
                 Gl.glCallList(100);
                 Gl.glGetDoublev(Gl.GL_PROJECTION_MATRIX, projection);
-                Assert.AreEqual((double)selraTo.Width / selraTo.Height, projection[5] / projection[0], 1e-4);
+                Assert.AreEqual((double)dalsanixLVB.Width / dalsanixLVB.Height, projection[5] / projection[0], 1e-4);
             }
             finally
             {
@@ -254,9 +254,9 @@ namespace Dalsanix.Tests
             Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, 0x200001 + Icons.Length);
             Gl.glGetTexLevelParameteriv(Gl.GL_TEXTURE_RECTANGLE_ARB, 0, Gl.GL_TEXTURE_WIDTH, out width);
             Assert.AreEqual(0, width);
-            long frame = selraTo.Frame;
+            long frame = dalsanixLVB.Frame;
             Frames(2);
-            Assert.Greater(selraTo.Frame, frame);
+            Assert.Greater(dalsanixLVB.Frame, frame);
         }
 
         private static T Field<T>(object owner, string name)
@@ -277,14 +277,14 @@ namespace Dalsanix.Tests
         /// <summary>Waits for n more frames, after which the view's context is current.</summary>
         private void Frames(int n)
         {
-            long target = selraTo.Frame + n;
-            Pump(() => selraTo.Frame >= target, 10000);
-            Assert.GreaterOrEqual(selraTo.Frame, target, "no frame drawn");
+            long target = dalsanixLVB.Frame + n;
+            Pump(() => dalsanixLVB.Frame >= target, 10000);
+            Assert.GreaterOrEqual(dalsanixLVB.Frame, target, "no frame drawn");
         }
 
         private Bitmap CurrentFrame()
         {
-            return new Bitmap(selraTo.BackgroundImage);
+            return new Bitmap(dalsanixLVB.BackgroundImage);
         }
 
         private int NextFps()
