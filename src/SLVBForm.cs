@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml;
 using Tao.OpenGl;
 using Tao.FreeGlut;
-using Dalsanix;
 using System.Diagnostics;
 
 namespace Dalsanix
@@ -326,16 +325,16 @@ namespace Dalsanix
             // weatherScroll 160 the first panel sits at x 0 and the others follow 40 units apart.
             Gl.glTranslatef(40f - ((++weatherScroll) / 4f), -10f, -30f);
             // Ids 0x200001–0x200004 must match the ids that texID assigns in dalsanixLVB_AfterInitRC.
-            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, (Int32)0x200001);
+            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, 0x200001);
             Gl.glCallList(103);
             Gl.glTranslatef(40f, 0f, 0f);
-            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, (Int32)0x200002);
+            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, 0x200002);
             Gl.glCallList(103);
             Gl.glTranslatef(40f, 0f, 0f);
-            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, (Int32)0x200003);
+            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, 0x200003);
             Gl.glCallList(103);
             Gl.glTranslatef(40f, 0f, 0f);
-            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, (Int32)0x200004);
+            Gl.glBindTexture(Gl.GL_TEXTURE_RECTANGLE_ARB, 0x200004);
             Gl.glCallList(103);
 
             // Keeps weatherScroll in 0–799, so the strip restarts every 800 frames (200 units of
@@ -402,7 +401,7 @@ namespace Dalsanix
                 // The path is relative to the working directory. If loading fails, armTextSize
                 // keeps its default and the hands get zero texture coordinates.
                 Image pencil = Image.FromFile("../../textures/pencil.png");
-                MeltatorView.ImageToTexture(texPencil, (Image)pencil);
+                MeltatorView.ImageToTexture(texPencil, pencil);
                 armTextSize = pencil.Size;
                 pencil.Dispose();
             }
@@ -451,7 +450,7 @@ namespace Dalsanix
                     // are painted onto the same bitmap after it.
                     foreach (Control c in wc.Controls)
                         c.DrawToBitmap(bm, c.Bounds);
-                    MeltatorView.ImageToTexture(texID++, (Image)bm);
+                    MeltatorView.ImageToTexture(texID++, bm);
                     bm.Dispose();
                 }
             }
@@ -534,7 +533,7 @@ namespace Dalsanix
             // call your "background animation" lists after this.
             Gl.glNewList(100, Gl.GL_COMPILE);
             // For example, 228×321 gives about 0.71.
-            double ratio = (double)dalsanixLVB.Width / (double)dalsanixLVB.Height;
+            double ratio = (double)dalsanixLVB.Width / dalsanixLVB.Height;
             Gl.glMatrixMode(Gl.GL_PROJECTION);
             Gl.glLoadIdentity();
             Glu.gluPerspective(60, ratio, 1, 400);
@@ -546,7 +545,7 @@ namespace Dalsanix
         private void combo_LVChange(object sender, EventArgs e)
         {
             // Index 0 selects the standard list; any other value, including −1, selects dalsanixLVB.
-            propertyGrid.SelectedObject = comboPropertySelector.SelectedIndex == 0 ? (Object)standardLV : (Object)dalsanixLVB;
+            propertyGrid.SelectedObject = comboPropertySelector.SelectedIndex == 0 ? standardLV : dalsanixLVB;
         }
 
         private void activate_LVChange(object sender, EventArgs e)
